@@ -1,0 +1,10 @@
+using System.Collections.Generic;
+
+namespace ZenteNo.Quality
+{
+	[System.Serializable]
+	public class QualityStruct 
+	{
+		public List<bool> QualityFold;		
+	}
+}

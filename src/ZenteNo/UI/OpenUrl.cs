@@ -1,0 +1,14 @@
+using UnityEngine;
+
+namespace ZenteNo.UI
+{
+    public class OpenUrl : MonoBehaviour
+    {
+        public string Url;
+
+        public void GoToUrl()
+        {
+            Application.OpenURL(Url);
+        }
+    }
+}
