@@ -73,6 +73,7 @@ namespace SceneImporter
             {
                 _switcher = 2;
                 _stage = 0;
+                GetDirectoriesFromDevice("assets");
                 return;
             }
 
