@@ -6,7 +6,7 @@ namespace AppServer
 {
     public static class Program
     {
-        /// <summary>AppServer.exe [--port N] [--key KEY] [--data DIR]; serves until stdin ends or it is killed.</summary>
+        /// <summary>AppServer.exe [--port N] [--key KEY] [--data DIR]; serves until it is killed.</summary>
         public static int Main(string[] args)
         {
             var port = 8765;
@@ -30,10 +30,7 @@ namespace AppServer
             var server = new Server(data, key);
             server.Start(port);
             Console.WriteLine("AppServer listening on http://127.0.0.1:" + server.Port + "/");
-            while (Console.In.ReadLine() != null)
-            {
-            }
-            server.Stop();
+            System.Threading.Thread.Sleep(System.Threading.Timeout.Infinite);
             return 0;
         }
     }
