@@ -10,6 +10,8 @@ namespace ZenteNo.CameraRotator
         private SensorsManager _sensors;
         private Camera _camera;
         private CompassCorrection _compass;
+        private CameraRotatorController _controller;
+        private float _compassTime;
         private bool _initialize;
 
         public void Initialize(CameraRotatorController cameraController)
@@ -20,6 +22,7 @@ namespace ZenteNo.CameraRotator
             _camera = cameraController.PlayerCamera;
             _compass = CompassCorrection.Instance;
             _compass.PlayerCamera = _camera;
+            _controller = cameraController;
 
             _sensors = SensorsManager.Instance;
             _sensors.StartGyroscope();
@@ -35,6 +38,13 @@ namespace ZenteNo.CameraRotator
             }
             CalibrateGyroscope();
             CheckCompass();
+            // While the compass runs and reads, the view is turned to its north once every interval.
+            if (_sensors.IsCompassStarted() && _sensors.IsCompassActive() &&
+                (_compassTime += Time.deltaTime) >= _controller.CompassCalibrationInterval)
+            {
+                _compassTime = 0;
+                _compass.CorrectAngle();
+            }
         }
 
         /// <summary>
