@@ -216,7 +216,11 @@ namespace UnityEngine
         public static void Reset()
         {
             foreach (var go in Scene.AllObjects())
+            {
                 go.Destroyed = true;
+                foreach (var c in go.Components)
+                    c.Destroyed = true;
+            }
             Scene.Roots.Clear();
             Scene.PendingDestroy.Clear();
             Scene.Resources.Clear();
