@@ -180,12 +180,15 @@ namespace UnityEngine
         {
             if (Destroyed)
                 return;
+            // Every component is disabled before any is destroyed, so OnDisable still finds the
+            // others.
+            foreach (var g in Hierarchy().Where(g => g.activeInHierarchy).ToList())
+                foreach (var c in g.Components.ToList())
+                    c.Sleep(true);
             foreach (var g in Hierarchy().ToList())
             {
                 foreach (var c in g.Components.ToList())
                 {
-                    if (g.activeInHierarchy)
-                        c.Sleep(true);
                     c.Message("OnDestroy");
                     c.Destroyed = true;
                 }
