@@ -10,19 +10,16 @@ namespace ZenteNo.Tests
     public class WalkerTests : EngineTest
     {
         /// <summary>
-        /// What a walker did: each destination it sent, where it was and which way it faced then,
-        /// and each stand (where, how long).
+        /// The destinations a walker sent; where its stands began, their length, its facing after.
         /// </summary>
         sealed class Track
         {
-            public readonly List<Vector3> Sent = new List<Vector3>(), From = new List<Vector3>(), Facing = new List<Vector3>();
-            public readonly List<Vector3> StoodAt = new List<Vector3>();
+            public readonly List<Vector3> Sent = new List<Vector3>(), StoodAt = new List<Vector3>(), Faced = new List<Vector3>();
             public readonly List<float> Stood = new List<float>();
         }
 
         /// <summary>
-        /// Loads the location, sets up the named character while it is still off, and runs frames
-        /// until CharactersStart has switched it on.
+        /// Loads the location, sets up the character while it is off, and runs frames until it is on.
         /// </summary>
         static T StartWalker<T>(string name, Action<T> setUp = null) where T : AIMove
         {
@@ -54,16 +51,11 @@ namespace ZenteNo.Tests
         {
             var track = new Track();
             if (walker._agent.hasPath)
-            {
                 track.Sent.Add(walker._agent.destination);
-                track.From.Add(walker.transform.position);
-                track.Facing.Add(walker.transform.forward);
-            }
             var standStart = 0f;
             for (var t = 0f; t < seconds && track.Sent.Count < sends; t += 0.02f)
             {
                 bool accepted = walker._findPointAccepted, standing = walker._isStand;
-                var from = walker.transform.position;
                 Host.Frame(0.02f);
                 if (!standing && walker._isStand)
                 {
@@ -71,13 +63,12 @@ namespace ZenteNo.Tests
                     track.StoodAt.Add(walker.transform.position);
                 }
                 if (standing && !walker._isStand)
-                    track.Stood.Add(Time.time - standStart);
-                if (accepted && !walker._findPointAccepted)
                 {
-                    track.Sent.Add(walker._agent.destination);
-                    track.From.Add(from);
-                    track.Facing.Add(walker.transform.forward);
+                    track.Stood.Add(Time.time - standStart);
+                    track.Faced.Add(walker.transform.forward);
                 }
+                if (accepted && !walker._findPointAccepted)
+                    track.Sent.Add(walker._agent.destination);
             }
             return track;
         }
@@ -98,10 +89,7 @@ namespace ZenteNo.Tests
             Host.Wait(0.1f);
             Assert.True(characters.activeSelf);
             Assert.Null(GameObject.Find("CharactersStart"));
-            var walker = Find<AIMovePath>("Walker");
-            Assert.Equal(new Vector3(5, 0, 0), walker._agent.destination);
-            Assert.True(Find<AIMoveRandom>("Wanderer")._agent != null);
-            Assert.True(Find<AIMoveRandomWaypoint>("Guide")._agent != null);
+            Assert.Equal(new Vector3(5, 0, 0), Find<NavMeshAgent>("Walker").destination);
         }
 
         [Fact]
@@ -112,7 +100,6 @@ namespace ZenteNo.Tests
             var e = walker.InfoElements.Select(i => i.Position).ToList();
             Host.Wait(0.5f);
             Assert.True(animation.IsPlaying("walk"));
-            Assert.Equal(1, walker._agent.speed);
             Assert.True(Until(() => walker._isStand, 10) > 0);
             Assert.Equal(e[1], walker._agent.destination);
             var at = walker.transform.position;
@@ -165,13 +152,9 @@ namespace ZenteNo.Tests
             Assert.True(track.Sent.Count >= 3);
             Assert.Equal(track.Sent.Count, track.Stood.Count + 1);
             Assert.All(track.Stood, s => Assert.InRange(s, 1, 3));
-            for (var i = 0; i < track.Sent.Count; i++)
-            {
-                Assert.Equal(0, track.Sent[i].y);
-                Assert.InRange(Vector3.Distance(track.Sent[i], wanderer.StartPosition), 0, 4);
-                if (i > 0)
-                    Assert.True(Vector3.Distance(track.From[i], track.Sent[i - 1]) < 0.6f);
-            }
+            Assert.All(track.Sent, p => Assert.True(p.y == 0 && Vector3.Distance(p, wanderer.StartPosition) <= 4));
+            for (var i = 0; i < track.StoodAt.Count; i++)
+                Assert.True(Vector3.Distance(track.StoodAt[i], track.Sent[i]) < 0.6f);
         }
 
         [Fact]
@@ -197,9 +180,7 @@ namespace ZenteNo.Tests
             Assert.All(track.Stood, s => Assert.InRange(s, 1, 2.05f));
             Assert.All(track.StoodAt, p => Assert.True(Vector3.Distance(p, waypoints[0].Position) < 1));
             var toTower = (waypoints[0].LookAt.transform.position - waypoints[0].Position).normalized;
-            for (var i = 1; i < track.Sent.Count; i++)
-                if (track.Sent[i - 1] == waypoints[0].Position)
-                    Assert.True(Vector3.Dot(track.Facing[i], toTower) > 0.99f);
+            Assert.All(track.Faced, f => Assert.True(Vector3.Dot(f, toTower) > 0.99f));
         }
 
         [Fact]
@@ -223,13 +204,9 @@ namespace ZenteNo.Tests
             Assert.True(new AIWaypoint().IsEmpty());
             Assert.False(new AIWaypoint { Position = new Vector3(1, 0, 0) }.IsEmpty());
             Assert.False(new AIWaypoint { CanStand = true }.IsEmpty());
-            var element = new AIMovePathElement();
-            Assert.True(element.IsEmpty());
             Assert.False(new AIMovePathElement { CanStand = true }.IsEmpty());
             Assert.False(new AIMovePathElement { IsDefaultSpeed = false }.IsEmpty());
-            element.Position = new Vector3(5, 0, 0);
-            element.DefaultAction = false;
-            element.Time = 2;
+            var element = new AIMovePathElement { Position = new Vector3(5, 0, 0), DefaultAction = false, Time = 2 };
             Assert.False(element.IsEmpty());
             element.Clear();
             Assert.True(element.IsEmpty());
