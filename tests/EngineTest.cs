@@ -28,6 +28,18 @@ namespace ZenteNo.Tests
 
         protected EngineTest()
         {
+            DataFolder = Path.Combine(Path.GetTempPath(), "zenteno-test-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(DataFolder);
+            Restart();
+            Console.SetOut(_log);
+        }
+
+        /// <summary>
+        /// The app starts anew on the same device: the scripts' statics as at load, a clean engine,
+        /// the start's prefabs and levels, and the same data folder.
+        /// </summary>
+        protected void Restart()
+        {
             foreach (var pair in Statics)
             {
                 var list = pair.Value as IList;
@@ -37,10 +49,7 @@ namespace ZenteNo.Tests
                     pair.Key.SetValue(null, pair.Value);
             }
             Host.Reset();
-            DataFolder = Path.Combine(Path.GetTempPath(), "zenteno-test-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(DataFolder);
             Example.Program.Setup(DataFolder, "http://127.0.0.1:" + Server.Port + "/");
-            Console.SetOut(_log);
         }
 
         public void Dispose()

@@ -198,12 +198,20 @@ namespace UnityEngine
         }
 
         /// <summary>
+        /// The app goes to the background (true) or comes back (false): every live script hears it.
+        /// </summary>
+        public static void Pause(bool paused)
+        {
+            foreach (var c in Scene.Alive<MonoBehaviour>())
+                c.Message("OnApplicationPause", paused);
+        }
+
+        /// <summary>
         /// The app quits as on a phone: it is paused, then every object is destroyed.
         /// </summary>
         public static void Quit()
         {
-            foreach (var c in Scene.Alive<MonoBehaviour>())
-                c.Message("OnApplicationPause", true);
+            Pause(true);
             foreach (var root in Scene.Roots.ToList())
                 root.DestroyNow();
             Scene.PendingDestroy.Clear();
