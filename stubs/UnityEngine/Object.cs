@@ -180,12 +180,16 @@ namespace UnityEngine
         {
             if (Destroyed)
                 return;
-            foreach (var g in Hierarchy().ToList())
+            // Every component is disabled before any is destroyed, so OnDisable still finds its
+            // siblings.
+            var all = Hierarchy().ToList();
+            foreach (var g in all.Where(g => g.activeInHierarchy).ToList())
+                foreach (var c in g.Components.ToList())
+                    c.Sleep(true);
+            foreach (var g in all)
             {
                 foreach (var c in g.Components.ToList())
                 {
-                    if (g.activeInHierarchy)
-                        c.Sleep(true);
                     c.Message("OnDestroy");
                     c.Destroyed = true;
                 }
