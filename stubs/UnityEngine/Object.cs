@@ -180,12 +180,13 @@ namespace UnityEngine
         {
             if (Destroyed)
                 return;
-            // Every component is disabled before any is destroyed, so OnDisable still finds the
-            // others.
-            foreach (var g in Hierarchy().Where(g => g.activeInHierarchy).ToList())
+            // Every component is disabled before any is destroyed, so OnDisable still finds its
+            // siblings.
+            var all = Hierarchy().ToList();
+            foreach (var g in all.Where(g => g.activeInHierarchy).ToList())
                 foreach (var c in g.Components.ToList())
                     c.Sleep(true);
-            foreach (var g in Hierarchy().ToList())
+            foreach (var g in all)
             {
                 foreach (var c in g.Components.ToList())
                 {
