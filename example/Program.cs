@@ -247,9 +247,6 @@ namespace Example
         {
             Host.AddLevel("Splash", () =>
             {
-                // The manager sits in the first level, so that it is up before a later level's
-                // script reads the settings (ApplicationData would otherwise start it re-entrantly).
-                ApplicationManager.Initialize();
                 var redirect = new GameObject("Splash").AddComponent<SceneRedirect>();
                 redirect.SceneName = "Locations";
                 redirect.Delay = 2;

@@ -5,7 +5,6 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
-using System.Reflection;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Text.RegularExpressions;
 using UnityEngine;
@@ -42,26 +41,6 @@ namespace ZenteNo.Tests
                 return null;
             using (var file = File.OpenRead(path))
                 return (SendDataElement)new BinaryFormatter().Deserialize(file);
-        }
-
-        /// <summary>
-        /// Quits, then starts anew on the same data folder: statics as at load, a clean engine.
-        /// </summary>
-        void Restart()
-        {
-            Host.Quit();
-            var statics = (List<KeyValuePair<FieldInfo, object>>)typeof(EngineTest)
-                .GetField("Statics", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
-            foreach (var pair in statics)
-            {
-                var list = pair.Value as IList;
-                if (list != null && pair.Value.GetType().IsGenericType)
-                    list.Clear();
-                else
-                    pair.Key.SetValue(null, pair.Value);
-            }
-            Host.Reset();
-            Example.Program.Setup(DataFolder, "http://127.0.0.1:" + Server.Port + "/");
         }
 
         [Fact]
@@ -120,6 +99,7 @@ namespace ZenteNo.Tests
         {
             ApplicationManager.Initialize();
             ConnectionManager.Instance.SendEmail("visitor@example.com");
+            Host.Quit();
             Restart();
             ApplicationManager.Initialize();
             // Unsent (no internet here), the loaded queue is cached again; an empty one would delete the file.
@@ -209,6 +189,7 @@ namespace ZenteNo.Tests
             Load("MarketSquare");
             Do("wait 120.1", "call RatePopup RateSubmit SetSceneQuality 2", "call RatePopup RateSubmit SetInterfaceUsability 2",
                 Manager + "SubmitRatePopup RatePopup", "call InAppPurchasePopup SinglePrefabInstance DestroyThis");
+            Host.Quit();
             Restart();
             Load("MarketSquare");
             Host.Wait(121);

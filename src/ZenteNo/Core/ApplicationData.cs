@@ -326,6 +326,10 @@ namespace ZenteNo.Core
 
             _applicationManager = ApplicationManager.Instance;
 
+            // The manager's Awake has loaded the data already when this call started the manager.
+            if (_instance != null)
+                return;
+
             if (File.Exists(Application.persistentDataPath + ApplicationDataFile))
             {
                 //Load
