@@ -94,7 +94,6 @@ namespace UnityEngine
     {
         public Collider collider { get; internal set; }
         public float distance { get; internal set; }
-        public Vector3 point { get; internal set; }
     }
 
     public static class Physics
@@ -112,7 +111,7 @@ namespace UnityEngine
                 if (distance < 0 || distance > maxDistance || distance >= best)
                     continue;
                 best = distance;
-                hitInfo = new RaycastHit { collider = collider, distance = distance, point = ray.origin + ray.direction * distance };
+                hitInfo = new RaycastHit { collider = collider, distance = distance };
             }
             return hitInfo.collider != null;
         }

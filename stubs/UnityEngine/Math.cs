@@ -213,14 +213,6 @@ namespace UnityEngine
         public float width { get; set; }
         public float height { get; set; }
 
-        public Rect(float x, float y, float width, float height) : this()
-        {
-            this.x = x;
-            this.y = y;
-            this.width = width;
-            this.height = height;
-        }
-
         public Vector2 center { get { return new Vector2(x + width / 2, y + height / 2); } }
     }
 
@@ -269,7 +261,6 @@ namespace UnityEngine
         public static float Max(float a, float b) { return Math.Max(a, b); }
         public static float Clamp(float value, float min, float max) { return value < min ? min : value > max ? max : value; }
         public static float Clamp01(float value) { return Clamp(value, 0, 1); }
-        public static float Lerp(float a, float b, float t) { return a + (b - a) * Clamp01(t); }
     }
 
     public static class Random

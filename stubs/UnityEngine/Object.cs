@@ -51,8 +51,6 @@ namespace UnityEngine
             return original is Component ? copy.GetComponent(original.GetType()) : (Object)copy;
         }
 
-        public static T Instantiate<T>(T original) where T : Object { return (T)Instantiate((Object)original); }
-
         /// <summary>
         /// Destroyed at the end of the frame; until then the object is still there.
         /// </summary>
@@ -66,11 +64,6 @@ namespace UnityEngine
         {
             var go = target as GameObject ?? ((Component)target).gameObject;
             go.transform.root.gameObject.KeepOnLoad = true;
-        }
-
-        public static T FindObjectOfType<T>() where T : Object
-        {
-            return Scene.AllObjects().SelectMany(g => g.Components).OfType<T>().FirstOrDefault();
         }
     }
 

@@ -24,7 +24,6 @@ namespace UnityEngine
         readonly int _frame;
         byte[] _bytes;
 
-        public string url { get; private set; }
         public string error { get; private set; }
         public AssetBundle assetBundle { get; private set; }
 
@@ -32,7 +31,6 @@ namespace UnityEngine
 
         public WWW(string url, WWWForm form)
         {
-            this.url = url;
             _frame = Time.frameCount;
             try
             {
@@ -47,7 +45,6 @@ namespace UnityEngine
 
         WWW(string url, byte[] bytes, string error)
         {
-            this.url = url;
             _frame = Time.frameCount;
             _bytes = bytes;
             this.error = error;
