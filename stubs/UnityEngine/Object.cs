@@ -148,11 +148,8 @@ namespace UnityEngine
         {
             if (ActiveSelf == value)
                 return;
-            var wasActive = activeInHierarchy;
-            if (!value && !IsAsset && wasActive)
-                foreach (var g in Hierarchy().Where(g => g.activeInHierarchy).ToList())
-                    foreach (var c in g.Components.ToList())
-                        c.Sleep(true);
+            if (!value && !IsAsset && activeInHierarchy)
+                Disable();
             ActiveSelf = value;
             if (value && !IsAsset && activeInHierarchy && !Destroyed)
                 Activate();
@@ -169,6 +166,16 @@ namespace UnityEngine
                         c.Wake();
         }
 
+        /// <summary>
+        /// Disables every active component of this object and those below it.
+        /// </summary>
+        void Disable()
+        {
+            foreach (var g in Hierarchy().Where(g => g.activeInHierarchy).ToList())
+                foreach (var c in g.Components.ToList())
+                    c.Sleep(true);
+        }
+
         internal void DestroyNow()
         {
             if (Destroyed)
@@ -176,9 +183,7 @@ namespace UnityEngine
             // Every component is disabled before any is destroyed, so OnDisable still finds its
             // siblings.
             var all = Hierarchy().ToList();
-            foreach (var g in all.Where(g => g.activeInHierarchy).ToList())
-                foreach (var c in g.Components.ToList())
-                    c.Sleep(true);
+            Disable();
             foreach (var g in all)
             {
                 foreach (var c in g.Components.ToList())
