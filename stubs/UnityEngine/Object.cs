@@ -227,15 +227,28 @@ namespace UnityEngine
         internal virtual void EngineUpdate() { }
 
         /// <summary>
-        /// Calls a message method by name, whatever its access; false when there is none.
+        /// Calls a message method by name, whatever its access; false when there is none. As in the
+        /// engine, an exception that the script throws is logged and the caller goes on.
         /// </summary>
         internal bool Message(string method, params object[] args)
         {
             var info = FindMethod(GetType(), method, args.Length);
             if (info == null)
                 return false;
-            info.Invoke(this, info.GetParameters().Length == 0 ? null : args);
+            try
+            {
+                info.Invoke(this, info.GetParameters().Length == 0 ? null : args);
+            }
+            catch (TargetInvocationException e)
+            {
+                LogException(e.InnerException, GetType().FullName + "." + method);
+            }
             return true;
+        }
+
+        internal static void LogException(Exception e, string where)
+        {
+            Debug.Log(e.GetType().Name + ": " + e.Message + " (in " + where + ")");
         }
 
         static readonly Dictionary<string, MethodInfo> Methods = new Dictionary<string, MethodInfo>();
@@ -366,9 +379,22 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>
+        /// Runs to the next yield; a coroutine that throws is logged and ends alone.
+        /// </summary>
         internal void Step()
         {
-            if (!_routine.MoveNext())
+            bool more;
+            try
+            {
+                more = _routine.MoveNext();
+            }
+            catch (Exception e)
+            {
+                Component.LogException(e, "coroutine " + (Name ?? _routine.GetType().Name));
+                more = false;
+            }
+            if (!more)
             {
                 Finished = true;
                 return;
