@@ -20,8 +20,6 @@ namespace AppServer
         private readonly string _oauthKey;
         private readonly List<string> _received = new List<string>();
         private TcpListener _listener;
-        private Thread _acceptThread;
-        private volatile bool _running;
 
         public Server(string dataFolder, string oauthKey)
         {
@@ -42,21 +40,12 @@ namespace AppServer
             _listener = new TcpListener(IPAddress.Loopback, port);
             _listener.Start();
             Port = ((IPEndPoint)_listener.LocalEndpoint).Port;
-            _running = true;
-            _acceptThread = new Thread(AcceptLoop) { IsBackground = true };
-            _acceptThread.Start();
-        }
-
-        public void Stop()
-        {
-            _running = false;
-            _listener?.Stop();
-            _acceptThread?.Join(2000);
+            new Thread(AcceptLoop) { IsBackground = true }.Start();
         }
 
         private void AcceptLoop()
         {
-            while (_running)
+            while (true)
             {
                 try
                 {
@@ -65,7 +54,7 @@ namespace AppServer
                 }
                 catch (Exception)
                 {
-                    // Stop() closed the listener, or one accept failed.
+                    // One accept failed; the next one goes on.
                 }
             }
         }

@@ -67,8 +67,6 @@ public class LTDescr
         {
             case LeanTweenType.easeOutCubic:
                 return 1 - Mathf.Pow(1 - t, 3);
-            case LeanTweenType.easeInOutCubic:
-                return t < 0.5f ? 4 * t * t * t : 1 - Mathf.Pow(-2 * t + 2, 3) / 2;
             default:
                 return t;
         }

@@ -67,7 +67,6 @@ namespace UnityEngine
             foreach (var root in Roots.Where(r => !r.KeepOnLoad).ToList())
                 root.DestroyNow();
             Application.loadedLevelName = name;
-            Application.loadedLevel = index;
             var made = Build(Levels[index].Value);
             foreach (var go in made)
                 go.IsAsset = false;
@@ -235,7 +234,6 @@ namespace UnityEngine
             Scene.Levels.Clear();
             Scene.PendingLevel = null;
             Application.loadedLevelName = null;
-            Application.loadedLevel = -1;
             Time.time = 0;
             Time.deltaTime = 0;
             Input.Reset();

@@ -27,7 +27,6 @@ namespace UnityEngine
         public static string persistentDataPath { get; set; }
         public static SystemLanguage systemLanguage { get; set; }
         public static string loadedLevelName { get; internal set; }
-        public static int loadedLevel { get; internal set; }
 
         /// <summary>
         /// Called during a frame, the level replaces the scene at the end of it.

@@ -54,7 +54,6 @@ namespace UnityEngine
 
         public bool isDone { get { return Time.frameCount > _frame; } }
         public override bool keepWaiting { get { return !isDone; } }
-        public byte[] bytes { get { return _bytes; } }
         public string text { get { return _bytes == null ? string.Empty : Encoding.UTF8.GetString(_bytes); } }
 
         /// <summary>
