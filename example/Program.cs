@@ -121,7 +121,7 @@ namespace Example
             ui.ViewJoystick = Joystick("ViewJoystick", go, new Vector3(830, 250, 0));
             ui.PointerArea = Ui("PointerArea", go).AddComponent<EventTrigger>();
             ui.MinimapImage = Ui("Minimap", go).AddComponent<Image>();
-            ui.MinimapPlayerIcon = Ui("MinimapPlayerIcon", ui.MinimapImage.gameObject).AddComponent<Image>();
+            ui.MinimapPlayerIcon = Ui("MinimapPlayerIcon", go).AddComponent<Image>();
             ui.CompassImage = Ui("CompassImage", go).AddComponent<Image>();
             Ui("OptionsButton", go).AddComponent<InitializeSinglePrefabInstance>().PrefabName = "OptionsWindow";
         }
@@ -178,7 +178,7 @@ namespace Example
 
         /// <summary>
         /// The menu of four option rows, a panel of choices for each, and the PickupButton that marks
-        /// the chosen ones.
+        /// the chosen ones. Closing it (DeleteOptions) hides the window, which OptionsButton toggles.
         /// </summary>
         static void OptionsWindow(GameObject go)
         {
@@ -186,39 +186,44 @@ namespace Example
             delete.ScrollRectArea = Ui("ScrollArea", go);
             delete.ScrollRectArea.AddComponent<ScrollRect>();
             delete.ScrollRectArea.AddComponent<RestartScrollRect>();
-            delete.Menu = Ui("Menu", delete.ScrollRectArea);
+            delete.Menu = go;
+            var menu = Ui("Menu", delete.ScrollRectArea);
             var pickup = go.AddComponent<PickupButton>();
             pickup.On = Ui("OnImage", go).AddComponent<Image>();
             pickup.On.sprite = new Sprite("On");
             pickup.Off = Ui("OffImage", go).AddComponent<Image>();
             pickup.Off.sprite = new Sprite("Off");
             delete.Language = Ui("LanguagePanel", delete.ScrollRectArea);
-            pickup.PickupLanguageArray = Option(delete.Menu, delete.Language, pickup, "Language", "option_language",
+            pickup.PickupLanguageArray = Option(menu, delete.Language, pickup, "Language", "option_language",
                 new[] { "English", "Polish" }, new[] { "English", "Polski" }, new string[2]);
             delete.Movement = Ui("MovementPanel", delete.ScrollRectArea);
-            pickup.PickupMovementArray = Option(delete.Menu, delete.Movement, pickup, "MovementByName", "option_movement",
+            pickup.PickupMovementArray = Option(menu, delete.Movement, pickup, "MovementByName", "option_movement",
                 new[] { "Joystick", "Accelerometer", "Automatic" }, new[] { "Joystick", "Tilt", "Automatic" },
                 new[] { "movement_joystick", "movement_accelerometer", "movement_automatic" });
             delete.Quality = Ui("QualityPanel", delete.ScrollRectArea);
-            pickup.PickupQualityArray = Option(delete.Menu, delete.Quality, pickup, "QualityByName", "option_quality",
+            pickup.PickupQualityArray = Option(menu, delete.Quality, pickup, "QualityByName", "option_quality",
                 new[] { "Fastest", "Normal", "Good", "Fantastic" }, new[] { "Fastest", "Normal", "Good", "Fantastic" },
                 new[] { "quality_fastest", "quality_normal", "quality_good", "quality_fantastic" });
             delete.View = Ui("ViewPanel", delete.ScrollRectArea);
-            pickup.PickupLookingArray = Option(delete.Menu, delete.View, pickup, "CameraRotatorByName", "option_view",
+            pickup.PickupLookingArray = Option(menu, delete.View, pickup, "CameraRotatorByName", "option_view",
                 new[] { "Gyroscope", "Swipe", "Joystick" }, new[] { "Gyroscope", "Swipe", "Joystick" },
                 new[] { "view_gyroscope", "view_swipe", "view_joystick" });
             go.AddComponent<SinglePrefabInstance>();
         }
 
         /// <summary>
-        /// A SelectOption row (named after its property, e.g. "MovementByNameOption") and its panel of
-        /// buttons (e.g. "MovementByName_Joystick"), each with an OptionValue and a label.
+        /// A SelectOption row (named after its property, e.g. "MovementByNameOption") that shows its
+        /// panel on a tap, and the panel's buttons (e.g. "MovementByName_Joystick"), each with an
+        /// OptionValue and a label.
         /// </summary>
         static PickupButtonActivator[] Option(GameObject menu, GameObject panel, PickupButton pickup, string property, string key,
             string[] values, string[] labels, string[] keys)
         {
             var row = Ui(property + "Option", menu);
             Ui("Label", row).AddComponent<Text>().gameObject.AddComponent<TextTranslation>().TranslationKey = key;
+            var tap = new EventTrigger.Entry();
+            tap.callback.AddPersistentListener(panel, "SetActive", true);
+            row.AddComponent<EventTrigger>().triggers.Add(tap);
             var select = row.AddComponent<SelectOption>();
             select.ApplicationDataProperty = property;
             select.ValueText = Ui(property + "Value", row).AddComponent<Text>();
@@ -265,6 +270,7 @@ namespace Example
                 form.InvalidEmailInfo = new LanguageElement("Please enter a valid e-mail address.", "form_email_invalid");
                 form.ThanksInfo = new LanguageElement("Thank you! Your proposal has been sent.", "form_thanks");
                 new GameObject("StoryButton", typeof(RectTransform)).AddComponent<StoryButtonDestroyer>();
+                new GameObject("OptionsButton", typeof(RectTransform)).AddComponent<InitializeSinglePrefabInstanceOptions>().PrefabName = "OptionsWindow";
             });
             Host.AddLevel("Loading", () =>
             {

@@ -167,6 +167,12 @@ namespace ZenteNo.Tests
             Assert.False(InitializeSinglePrefabInstance.OptionsMenuActive);
             Assert.Null(GameObject.Find("OptionsWindow"));
             Assert.Equal(1, scroll.verticalNormalizedPosition);
+
+            Do(OpenOptions, "call OptionsWindow DeleteOptions ClearOptions", OpenOptions, "click LanguageOption");
+            Assert.True(InitializeSinglePrefabInstance.OptionsMenuActive);
+            Assert.NotNull(GameObject.Find("MovementByNameOption"));
+            Assert.NotNull(GameObject.Find("LanguagePanel"));
+            Assert.Null(GameObject.Find("MovementPanel"));
         }
 
         [Fact]

@@ -46,23 +46,43 @@ namespace UnityEngine.Events
     public delegate void UnityAction<T0>(T0 arg0);
 
     /// <summary>
-    /// Listeners added at run time; they are not copied with the object.
+    /// Listeners added at run time; they are not copied with the object. A persistent call, as the
+    /// editor sets one on a prefab, is copied, and its target is the copy's.
     /// </summary>
     [Serializable]
     public class UnityEvent<T0>
     {
         [NonSerialized]
         List<UnityAction<T0>> _listeners;
+        List<PersistentCall> _persistentCalls = new List<PersistentCall>();
 
         List<UnityAction<T0>> Listeners { get { return _listeners ?? (_listeners = new List<UnityAction<T0>>()); } }
 
         public void AddListener(UnityAction<T0> call) { Listeners.Add(call); }
 
+        /// <summary>
+        /// Calls the target's public method of that name with the argument.
+        /// </summary>
+        public void AddPersistentListener(Object target, string methodName, object argument)
+        {
+            _persistentCalls.Add(new PersistentCall { Target = target, MethodName = methodName, Argument = argument });
+        }
+
         public void Invoke(T0 arg0)
         {
+            foreach (var call in _persistentCalls.ToArray())
+                call.Target.GetType().GetMethod(call.MethodName).Invoke(call.Target, new[] { call.Argument });
             foreach (var listener in Listeners.ToArray())
                 listener(arg0);
         }
+    }
+
+    [Serializable]
+    class PersistentCall
+    {
+        internal Object Target;
+        internal string MethodName;
+        internal object Argument;
     }
 }
 
