@@ -4,6 +4,9 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Net;
+using System.Net.Security;
+using System.Security.Cryptography.X509Certificates;
 using SceneImporter;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -57,6 +60,10 @@ namespace Example
             SystemInfo.supportsGyroscope = true;
             SystemInfo.supportsLocationService = true;
             SystemInfo.supportsAccelerometer = true;
+            // The server replacement's own certificate is trusted, as on a phone that has it installed.
+            var trusted = new X509Certificate2(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "server.pfx"), "").GetCertHashString();
+            ServicePointManager.ServerCertificateValidationCallback = (sender, certificate, chain, errors) =>
+                errors == SslPolicyErrors.None || certificate != null && certificate.GetCertHashString() == trusted;
             AddPrefabs(serverUrl);
             AddLevels();
         }

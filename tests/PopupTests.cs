@@ -58,7 +58,7 @@ namespace ZenteNo.Tests
         }
 
         [Fact]
-        public void PurchasePopupOpensAfterItsDelayShowsThanksOnceBoughtAndQueuesTheEmail()
+        public void PurchasePopupOpensAfterItsDelayShowsThanksOnceBoughtAndPostsTheEmail()
         {
             Load("MarketSquare");
             Host.Wait(120.1f);
@@ -75,11 +75,12 @@ namespace ZenteNo.Tests
             Assert.Contains("In-App Purchase | Show = Thanks popup", Log);
             Assert.Contains("In-App Purchase | Submit = Thanks popup", Log);
             Assert.Contains("Analytics: transaction SubmitBuy", Log);
-            Assert.Equal("visitor@example.com", QueueAfterQuit().Email);
+            Assert.Equal("{\"Email\":\"visitor@example.com\",\"ProposedLocations\":[]}", Server.Received.Last());
+            Assert.Null(QueueAfterQuit());
         }
 
         [Fact]
-        public void ProposedLocationIsQueuedAndTheFormHiddenClearedAndThanked()
+        public void ProposedLocationIsPostedAndTheFormHiddenClearedAndThanked()
         {
             Load("Locations");
             var form = Find<Form.Form>("ProposeLocationForm");
@@ -89,25 +90,33 @@ namespace ZenteNo.Tests
             Assert.False(form.gameObject.activeSelf);
             Assert.All(form.Fields, f => Assert.Equal("", f.Input.text));
             Assert.Equal("Thank you! Your proposal has been sent.", AlertText);
-            var place = QueueAfterQuit().ProposedLocations.Single();
-            Assert.Equal("Anna|anna@example.com|Northland|Millbrook|1 Mill Lane|Old Mill|A water mill", string.Join("|", place.Name,
-                place.Email, place.LocationCountry, place.LocationCity, place.LocationAddress, place.LocationName, place.LocationDescription));
+            Assert.Equal("{\"Email\":null,\"ProposedLocations\":[{\"Name\":\"Anna\",\"Email\":\"anna@example.com\",\"LocationCountry\":\"Northland\","
+                + "\"LocationCity\":\"Millbrook\",\"LocationAddress\":\"1 Mill Lane\",\"LocationName\":\"Old Mill\",\"LocationDescription\":\"A water mill\"}]}",
+                Server.Received.Last());
+            Assert.Null(QueueAfterQuit());
         }
 
         [Fact]
-        public void QueueIsKeptAcrossARestartAndPostSendsItToTheServer()
+        public void QueueIsCachedOfflineAndPostedAtTheNextStart()
         {
-            ApplicationManager.Initialize();
-            ConnectionManager.Instance.SendEmail("visitor@example.com");
-            Host.Quit();
+            var proxy = WebRequest.DefaultWebProxy;
+            WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:1/");
+            try
+            {
+                ApplicationManager.Initialize();
+                ConnectionManager.Instance.SendEmail("visitor@example.com");
+                Assert.Equal("visitor@example.com", QueueAfterQuit().Email);
+            }
+            finally
+            {
+                WebRequest.DefaultWebProxy = proxy;
+            }
+            var received = Server.Received.Count;
             Restart();
             ApplicationManager.Initialize();
-            // Unsent (no internet here), the loaded queue is cached again; an empty one would delete the file.
-            var queue = QueueAfterQuit();
-            Assert.Equal("visitor@example.com", queue.Email);
-            var pairs = new NameValueCollection { { "oauth", "demo-key" }, { "data", queue.ToJson() } };
-            Assert.Equal("1", ConnectionManager.Post("http://127.0.0.1:" + Server.Port + "/", pairs));
-            Assert.Equal("{\"Email\":\"visitor@example.com\",\"ProposedLocations\":[]}", Server.Received.Last());
+            Assert.Equal("{\"Email\":\"visitor@example.com\",\"ProposedLocations\":[]}", Server.Received.Skip(received).Single());
+            Assert.Null(QueueAfterQuit());
+            var pairs = new NameValueCollection { { "oauth", "demo-key" }, { "data", "{}" } };
             var closed = new TcpListener(IPAddress.Loopback, 0);
             closed.Start();
             var port = ((IPEndPoint)closed.LocalEndpoint).Port;

@@ -4,20 +4,25 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Net.Security;
 using System.Net.Sockets;
+using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Threading;
 
 namespace AppServer
 {
     /// <summary>
-    /// Serves the data folder over HTTP on 127.0.0.1 only. It also works as an http_proxy: a request
-    /// with an absolute URI is answered by the URI's path alone, whatever its host; CONNECT gets 404.
+    /// Serves the data folder over HTTP on 127.0.0.1 only; a folder's path gets its index.html. It also
+    /// works as an http_proxy: a request with an absolute URI is answered by the URI's path alone,
+    /// whatever its host, and so is one through a CONNECT tunnel, over TLS with the server's own
+    /// certificate (data/server.pfx).
     /// </summary>
     public class Server
     {
         private readonly string _dataFolder;
         private readonly string _oauthKey;
+        private readonly X509Certificate2 _certificate;
         private readonly List<string> _received = new List<string>();
         private TcpListener _listener;
 
@@ -25,6 +30,7 @@ namespace AppServer
         {
             _dataFolder = Path.GetFullPath(dataFolder).TrimEnd(Path.DirectorySeparatorChar);
             _oauthKey = oauthKey;
+            _certificate = new X509Certificate2(Path.Combine(_dataFolder, "server.pfx"), "");
         }
 
         public int Port { get; private set; }
@@ -59,7 +65,10 @@ namespace AppServer
             }
         }
 
-        /// <summary>Reads one request (request line, headers, Content-Length body), answers it and closes.</summary>
+        /// <summary>
+        /// Answers one request and closes. A CONNECT opens a tunnel in which the server speaks TLS with
+        /// its own certificate and answers the one request inside as any other.
+        /// </summary>
         private void Handle(TcpClient client)
         {
             using (client)
@@ -68,23 +77,13 @@ namespace AppServer
                 {
                     var stream = client.GetStream();
                     stream.ReadTimeout = 10000;
-                    var parts = ReadLine(stream).Split(' ');
-                    var length = 0;
-                    for (var line = ReadLine(stream); line.Length > 0; line = ReadLine(stream))
+                    if (Serve(stream) != "CONNECT")
+                        return;
+                    using (var tls = new SslStream(stream))
                     {
-                        if (line.StartsWith("content-length:", StringComparison.OrdinalIgnoreCase))
-                            length = int.Parse(line.Substring(15).Trim());
-                        else if (line.ToLowerInvariant().Replace(" ", "") == "expect:100-continue")
-                            Write(stream, "HTTP/1.1 100 Continue\r\n\r\n");
+                        tls.AuthenticateAsServer(_certificate);
+                        Serve(tls);
                     }
-                    var body = Encoding.UTF8.GetString(new BinaryReader(stream).ReadBytes(length));
-                    var target = parts.Length > 1 ? parts[1] : "";
-                    var path = target.StartsWith("http://") ? new Uri(target).AbsolutePath : target.Split('?')[0];
-                    var status = Answer(parts[0], path, body, out var content, out var type);
-                    Console.WriteLine(parts[0] + " " + target + " " + status);
-                    Write(stream, "HTTP/1.1 " + (status == 200 ? "200 OK" : "404 Not Found") + "\r\nContent-Type: " + type
-                        + "\r\nContent-Length: " + content.Length + "\r\nConnection: close\r\n\r\n");
-                    stream.Write(content, 0, content.Length);
                 }
                 catch (Exception e)
                 {
@@ -93,12 +92,41 @@ namespace AppServer
             }
         }
 
+        /// <summary>Reads one request (request line, headers, Content-Length body), answers it and returns its method.</summary>
+        private string Serve(Stream stream)
+        {
+            var parts = ReadLine(stream).Split(' ');
+            var length = 0;
+            for (var line = ReadLine(stream); line.Length > 0; line = ReadLine(stream))
+            {
+                if (line.StartsWith("content-length:", StringComparison.OrdinalIgnoreCase))
+                    length = int.Parse(line.Substring(15).Trim());
+                else if (line.ToLowerInvariant().Replace(" ", "") == "expect:100-continue")
+                    Write(stream, "HTTP/1.1 100 Continue\r\n\r\n");
+            }
+            var body = Encoding.UTF8.GetString(new BinaryReader(stream).ReadBytes(length));
+            var target = parts.Length > 1 ? parts[1] : "";
+            if (parts[0] == "CONNECT")
+            {
+                Console.WriteLine("CONNECT " + target + " 200");
+                Write(stream, "HTTP/1.1 200 Connection established\r\n\r\n");
+                return parts[0];
+            }
+            var path = target.StartsWith("http://") ? new Uri(target).AbsolutePath : target.Split('?')[0];
+            var status = Answer(parts[0], path, body, out var content, out var type);
+            Console.WriteLine(parts[0] + " " + target + " " + status);
+            Write(stream, "HTTP/1.1 " + (status == 200 ? "200 OK" : "404 Not Found") + "\r\nContent-Type: " + type
+                + "\r\nContent-Length: " + content.Length + "\r\nConnection: close\r\n\r\n");
+            stream.Write(content, 0, content.Length);
+            return parts[0];
+        }
+
         private int Answer(string method, string path, string body, out byte[] content, out string type)
         {
             type = "text/plain; charset=utf-8";
             content = new byte[0];
             var file = LocalPath(path);
-            if (method == "CONNECT" || file == null)
+            if (file == null)
                 return 404;
             if (path.EndsWith("/index.php") && Directory.Exists(Path.GetDirectoryName(file)))
             {
@@ -130,10 +158,12 @@ namespace AppServer
                 content = Encoding.UTF8.GetBytes(accepted ? "1" : "0");
                 return 200;
             }
+            if (Directory.Exists(file))
+                file = Path.Combine(file, "index.html");
             if (method != "GET" || !File.Exists(file))
                 return 404;
             content = File.ReadAllBytes(file);
-            type = file.EndsWith(".xml") ? "text/xml; charset=utf-8" : "application/octet-stream";
+            type = file.EndsWith(".xml") ? "text/xml; charset=utf-8" : file.EndsWith(".html") ? "text/html; charset=utf-8" : "application/octet-stream";
             return 200;
         }
 
