@@ -65,7 +65,12 @@ namespace ZenteNo.Tests
         {
             GpsPositionManager.InLocation = true;
             LoadAtTheScene();
-            Do("heading 0", Upright, "wait 9.8");
+            // Joystick movement before the compass's first reading switches the correction off.
+            ApplicationData.Instance.MovementByName = "Joystick";
+            Do("heading 0", Upright, "wait 10.1");
+            Angle(0, View.eulerAngles.y);
+            ApplicationData.Instance.MovementByName = "Automatic";
+            Do("wait 9.8");
             Assert.True(Input.compass.enabled);
             Angle(0, View.eulerAngles.y);
             // North is -x in the scene.

@@ -38,9 +38,9 @@ namespace ZenteNo.CameraRotator
             }
             CalibrateGyroscope();
             CheckCompass();
-            // While the compass runs and reads, the view is turned to its north once every interval.
-            if (_sensors.IsCompassStarted() && _sensors.IsCompassActive() &&
-                (_compassTime += Time.deltaTime) >= _controller.CompassCalibrationInterval)
+            // In automatic movement, while the compass runs and reads, the view is turned to its north once every interval.
+            if (ApplicationData.Instance.Movement == MovementType.Automatic && _sensors.IsCompassStarted() &&
+                _sensors.IsCompassActive() && (_compassTime += Time.deltaTime) >= _controller.CompassCalibrationInterval)
             {
                 _compassTime = 0;
                 _compass.CorrectAngle();
