@@ -92,7 +92,8 @@ namespace ZenteNo.Tests
             Assert.Equal(-position.x * 1.225877f, map.x, 3);
             Assert.Equal(-position.z * 1.225877f, map.y, 3);
             Assert.Equal(330, Find<Image>("MinimapPlayerIcon").rectTransform.eulerAngles.z, 2);
-            Assert.Equal(30, Find<Image>("CompassImage").rectTransform.eulerAngles.z, 2);
+            // Yaw 30 from east (+z) towards south (+x) is the heading 120.
+            Assert.Equal(120, Find<Image>("CompassImage").rectTransform.eulerAngles.z, 2);
         }
 
         [Fact]

@@ -4,7 +4,7 @@ using UnityEngine.UI;
 namespace ZenteNo.UI.Controllers
 {
     /// <summary>
-    /// Turns the compass image against the camera's yaw, so that its north stays put.
+    /// Turns the compass image by the camera's heading (yaw + 90), so that its north stays put.
     /// </summary>
     [DisallowMultipleComponent]
     public class CompassController : MonoBehaviour
@@ -17,7 +17,7 @@ namespace ZenteNo.UI.Controllers
             if (CompassImage == null || PlayerCamera == null)
                 return;
 
-            CompassImage.rectTransform.eulerAngles = new Vector3(0, 0, PlayerCamera.transform.eulerAngles.y);
+            CompassImage.rectTransform.eulerAngles = new Vector3(0, 0, PlayerCamera.transform.eulerAngles.y + 90);
         }
     }
 }
