@@ -225,6 +225,7 @@ namespace ZenteNo.Tests
             Assert.True(((List<int>)null).IsNullOrEmpty());
             Assert.True(new List<int>().IsNullOrEmpty());
             Assert.False(new List<int> { 1 }.IsNullOrEmpty());
+            Assert.False(new[] { 1, 2, 3 }.Where(i => i > 0).IsNullOrEmpty());
             Assert.Equal(new[] { "Fastest", "Normal", "Good", "Fantastic" }, EnumHelper.ToStringArray(typeof(QualityType)));
             Assert.Equal(new[] { "Tilt", "Joystick" }, EnumHelper.ToStringArray(typeof(Named)));
         }

@@ -22,9 +22,7 @@ namespace ZenteNo.Helpers
 		/// </returns>
 		public static bool IsNullOrEmpty<T>(this IEnumerable<T> enumerable)
 		{
-			// Any sequence that is not an ICollection, such as a lazy LINQ query, arrives here as
-			// null and is reported as empty even when it has items.
-			return IsNullOrEmpty(enumerable as ICollection<T>);
+			return enumerable == null || !enumerable.Any();
 		}
 
 
