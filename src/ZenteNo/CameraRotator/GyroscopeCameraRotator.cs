@@ -38,7 +38,8 @@ namespace ZenteNo.CameraRotator
             }
             CalibrateGyroscope();
             CheckCompass();
-            // In automatic movement, while the compass runs and reads, the view is turned to its north once every interval.
+            // In automatic movement, while the compass runs and reads, the view is turned to its north
+            // once every interval.
             if (ApplicationData.Instance.Movement == MovementType.Automatic && _sensors.IsCompassStarted() &&
                 _sensors.IsCompassActive() && (_compassTime += Time.deltaTime) >= _controller.CompassCalibrationInterval)
             {
