@@ -86,20 +86,25 @@ namespace ZenteNo.Tests
         }
 
         [Fact]
-        public void PathOutsideTheDataFolderIsRefused()
+        public void PathOutsideTheDataFolderIsRefusedAndAFailedDownloadIsPassedOver()
         {
             var listed = Path.Combine(ServerData, "..%2Fescape.dat");
+            var gone = Path.Combine(ServerData, "SCENA", "assets", "gone.dat");
             File.WriteAllText(listed, "outside");
+            File.WriteAllText(gone, "listed, then gone");
             try
             {
                 Load("Loading");
+                File.Delete(gone);
                 Host.Wait(1);
             }
             finally
             {
                 File.Delete(listed);
+                File.Delete(gone);
             }
             Assert.Contains("DOWNLOAD ..%2Fescape.dat INVALID_PATH", Log);
+            Assert.Contains("DOWNLOAD SCENA/assets/gone.dat DOWNLOAD_ERROR: ", Log);
             Assert.False(File.Exists(Path.Combine(DataFolder, "..", "escape.dat")));
             Assert.Equal("MarketSquare", Application.loadedLevelName);
         }

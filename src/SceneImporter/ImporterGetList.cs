@@ -92,8 +92,8 @@ namespace SceneImporter
             {
                 if (!File.Exists(Application.persistentDataPath + "/" + WWW.UnEscapeURL(path)))
                 {
-                    var client = new WebClient();
-                    client.DownloadFile(APPURL + "/" + path, Application.persistentDataPath + "/" + WWW.UnEscapeURL(path));
+                    using (var client = new WebClient())
+                        client.DownloadFile(APPURL + "/" + path, Application.persistentDataPath + "/" + WWW.UnEscapeURL(path));
                     Debug.Log("WEB_DOWNLOADED: " + _countDownloadedFiles + " of " + _directoriesList.Count);
                 }
                 else 
@@ -111,6 +111,7 @@ namespace SceneImporter
                     File.Delete(Application.persistentDataPath + "/" + WWW.UnEscapeURL(path));
 
                 Debug.Log("DOWNLOAD " + path + " DOWNLOAD_ERROR: " + e.Message);
+                _countDownloadedFiles++;
             }
         }
 
@@ -284,10 +285,11 @@ namespace SceneImporter
                     yield break;
                 }
 
+                var bundle = www.assetBundle;
                 Application.LoadLevel(sceneName);
                 yield return null;
 
-                www.assetBundle.Unload(false);
+                bundle.Unload(false);
             }
         }
 
