@@ -128,14 +128,16 @@ namespace ZenteNo.Core
             var navMeshPath = new NavMeshPath();
             agent.CalculatePath(pos, navMeshPath);
 
-            // Takes the last path corner; with no path found, corners is empty and this index
-            // throws.
+            // Takes the last path corner; with no path found, corners is empty and the fixed
+            // PlayerPosition is used.
+            if (navMeshPath.corners.Length == 0)
+                return PlayerPosition;
             return navMeshPath.corners[navMeshPath.corners.Length - 1];
         }
 
         /// <summary>
-        /// Offsets the scene point by metric distances along each axis; east goes to -x and north
-        /// to +z.
+        /// Offsets the scene point by metric distances along each axis; north goes to -x and east
+        /// to +z, as in GpsPositionManager.
         /// </summary>
         Vector3 CalculateNewPosition(GpsPosition actualPositon, Vector3 scenePointPosition)
         {
@@ -269,12 +271,15 @@ namespace ZenteNo.Core
         void OnDestroy()
         {
             TranslationManager.Instance.LanguageChenged -= SetSceneTitle;
-            _instance = null;
+            if (_sensors != null)
+                _sensors.StopLocation();
+            if (_instance == this)
+                _instance = null;
         }
 
         /// <summary>
-        /// Screen diagonal in inches; below 7.5 is treated as a phone. With a dpi of 0 the result
-        /// is infinity, so it counts as a tablet.
+        /// Screen diagonal in inches; below 7.5 is treated as a phone. A dpi of 0 (unknown) also
+        /// counts as a phone.
         /// </summary>
         public static string GetDeviceScreenFormat()
         {
@@ -282,7 +287,7 @@ namespace ZenteNo.Core
             // gets no suffix.
             var screenFormat = Mathf.Sqrt(Screen.width * Screen.width + Screen.height * Screen.height) / Screen.dpi;
 
-            if (screenFormat < 7.5f)
+            if (screenFormat < 7.5f || Screen.dpi == 0)
                 return string.Empty;
 
             return "Full";
@@ -291,7 +296,7 @@ namespace ZenteNo.Core
         public static float GetMinimapFormatScale()
         {
             var screenFormat = Mathf.Sqrt(Screen.width * Screen.width + Screen.height * Screen.height) / Screen.dpi;
-            if (screenFormat < 7.5f)
+            if (screenFormat < 7.5f || Screen.dpi == 0)
                 return 1.225877f; //Phone
             return 0.9323456f; //Tablet
         }

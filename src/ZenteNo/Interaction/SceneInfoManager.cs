@@ -103,9 +103,9 @@ namespace ZenteNo.Interaction
 		/// </summary>
 		private void OnDestroy()
 		{
-			// Clears the reference even if the destroyed object was a duplicate rather than the
-			// active instance.
-			_seceneInfoManager = null;
+			// Clears the reference only when the active instance goes, not a duplicate.
+			if (_seceneInfoManager == this)
+				_seceneInfoManager = null;
 		}
 		#endregion
 
@@ -204,11 +204,11 @@ namespace ZenteNo.Interaction
 			// Diagonal in inches from pixels and DPI; e.g. 1920x1200 at 300 dpi gives about
 			// 2264/300 = 7.5.
 			float diagonalPixels = Mathf.Sqrt(Screen.width*Screen.width + Screen.height*Screen.height);
-			// Screen.dpi may be zero on some devices, which makes this division infinite and picks
-			// the tablet layout.
+			// Screen.dpi may be zero on some devices, which makes this division infinite; such a
+			// device gets the phone layout.
 			float screenSize = diagonalPixels/Screen.dpi;
 
-			if (screenSize < 7.5f)
+			if (screenSize < 7.5f || Screen.dpi == 0)
 				return string.Empty;
 
 			return "Tablet";
