@@ -80,6 +80,11 @@ namespace ZenteNo.Tests
             Angle(270, View.eulerAngles.y);
             Do("wait 0.4");
             Angle(300, View.eulerAngles.y);
+            // Back to automatic movement after another, the correction goes on.
+            ApplicationData.Instance.MovementByName = "Joystick";
+            ApplicationData.Instance.MovementByName = "Automatic";
+            Do("heading 60", "wait 10.1");
+            Angle(330, View.eulerAngles.y);
         }
 
         [Fact]
@@ -168,6 +173,8 @@ namespace ZenteNo.Tests
             data.CameraRotatorByName = "Swipe";
             Assert.False(Input.gyro.enabled);
             Assert.Equal(SleepTimeout.SystemSetting, Screen.sleepTimeout);
+            Find<CameraRotatorController>("ZenteNoPlayer").CameraControllerType = CameraRotatorType.Gyroscope;
+            Assert.True(Input.gyro.enabled);
         }
 
         [Fact]

@@ -1,6 +1,7 @@
 using UnityEngine;
 using ZenteNo.Core;
 using ZenteNo.Gps;
+using ZenteNo.Movement;
 using ZenteNo.UI;
 using Xunit;
 
@@ -100,6 +101,9 @@ namespace ZenteNo.Tests
             Do("wait 8");
             // North of the scene's GPS position is -x in the scene.
             Near(new Vector3(-2 * North / 10, 0, 0), Player.transform.position, 0.3f);
+            // Leaving the level removes the mover, and the location service goes off.
+            Load("Splash");
+            Assert.Equal(LocationServiceStatus.Stopped, Input.location.status);
         }
 
         [Fact]
@@ -181,6 +185,10 @@ namespace ZenteNo.Tests
             Assert.Equal(LocationServiceStatus.Stopped, Input.location.status);
             Assert.False(Player.GetComponent<NavMeshAgent>().enabled);
             Assert.True(Player.GetComponent<CharacterController>().enabled);
+
+            Player.GetComponent<MovementController>().MovementControllerType = MovementType.Accelerometer;
+            Assert.Equal("Accelerometer", data.MovementByName);
+            Assert.Null(GameObject.Find("MovementJoystick"));
         }
     }
 }

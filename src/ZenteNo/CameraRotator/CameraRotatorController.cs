@@ -33,14 +33,13 @@ namespace ZenteNo.CameraRotator
             }
             set
             {
-                // Assigning the same type does nothing. Otherwise the handler runs, but it then
-                // takes the type from ApplicationData, so the value assigned here gets
-                // overwritten.
+                // Assigning the same type does nothing. Otherwise the value is stored in
+                // ApplicationData, which drives the choice, and the handler builds its rotator.
                 if (value == _cameraRotatorType)
                 {
                     return;
                 }
-                _cameraRotatorType = value;
+                ApplicationData.Instance.CameraRotator = value;
                 CameraRotatorTypeChanged();
             }
         }
@@ -112,6 +111,7 @@ namespace ZenteNo.CameraRotator
         private void OnDestroy()
         {
             _applicationData.DataChanged -= CameraRotatorTypeChanged;
+            _cameraRotator.Remove();
         }
     }
 }

@@ -58,7 +58,7 @@ namespace ZenteNo.CameraRotator
 
     public void Deactivate()
     {
-      if (!_isActive)
+      if (!_isActive && !_sensors.IsCompassStarted())
         return;
 
       PlayerCamera = null;

@@ -67,6 +67,7 @@ namespace ZenteNo.CameraRotator
             // frame.
             if (ApplicationData.Instance.Movement == MovementType.Automatic)
             {
+                _compass.PlayerCamera = _camera;
                 _compass.Activate();
             }
             else

@@ -43,7 +43,7 @@ namespace ZenteNo.Movement
                 if (value == _movementType)
                     return;
 
-                _movementType = value;
+                ApplicationData.Instance.Movement = value;
 
                 MovementTypeChanged();
             }
@@ -114,6 +114,7 @@ namespace ZenteNo.Movement
         private void OnDestroy()
         {
             _applicationData.DataChanged -= MovementTypeChanged;
+            _movement.Remove();
         }
     }
 }
