@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Reflection;
 using UnityEngine;
 using ZenteNo.Clipping;
 using ZenteNo.Core;
@@ -115,6 +116,9 @@ namespace ZenteNo.Tests
             Data.QualityByName = "Fastest";
             Assert.Equal(new[] { true, false, false }, new[] { objects[0].activeSelf, objects[1].activeSelf, clipping.enabled });
             Load("Locations");
+            // The level's objects are gone, and none of their handlers is left on the settings.
+            var handlers = ((System.Delegate)typeof(ApplicationData).GetField("DataChanged", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Data)).GetInvocationList();
+            Assert.DoesNotContain(handlers, h => h.Target is Object && (Object)h.Target == null);
             Load(Example.Program.LocationLevel);
             Assert.False(Find<LayersClippingDistance>("PlayerCamera").enabled);
         }

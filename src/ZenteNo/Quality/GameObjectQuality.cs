@@ -25,6 +25,11 @@ namespace ZenteNo.Quality
             SwitchQualityEffectsCamera();
         }
 
+        private void OnDestroy()
+        {
+            _applicationData.DataChanged -= SetQualityActiveCamera;
+        }
+
         private void SetQualityActiveCamera()
         {
             if (_qualityType == _applicationData.Quality)
@@ -46,7 +51,7 @@ namespace ZenteNo.Quality
                 .TakeWhile(name => Enum.GetName(typeof(QualityType), _applicationData.Quality) != name)
                 .Count();
 
-            for (int i = 0; i < 2; i++)
+            for (int i = 0; i < Components.Length; i++)
             {
                 if (Components[i] != null)
                     Components[i].enabled = QualityFolds[index].QualityFold[i];

@@ -45,7 +45,8 @@ namespace ZenteNo.Quality
 
         private void OnDestroy()
         {
-            _qualityFPS = null;
+            if (_qualityFPS == this)
+                _qualityFPS = null;
         }
 
         private void Update()

@@ -24,6 +24,11 @@ namespace ZenteNo.Quality
             SetStartQualityActiveElements();
         }
 
+        private void OnDestroy()
+        {
+            _applicationData.DataChanged -= SetQualityActiveElements;
+        }
+
         /// <summary>
         /// Ustawienie jakości grafiki w ciągu gry.
         /// </summary>
