@@ -61,7 +61,9 @@ namespace ZenteNo.AI
             // _animationMode was just cleared, so this always plays the stand animation on enable.
             UpdateStandAnimationController();
             
-            // Movement is checked every 0.2 s rather than every frame.
+            // Movement is checked every 0.2 s rather than every frame. A loop left from an
+            // earlier enable is stopped first.
+            StopAllCoroutines();
             StartCoroutine(AnimationController());
         }
 

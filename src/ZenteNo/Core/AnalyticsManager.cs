@@ -100,8 +100,8 @@ namespace ZenteNo.Core
             _applicationPaused = pauseStatus;
             if (pauseStatus)
             {
-                // On pause, both durations are logged and the timers then restart on resume.
-                // Clearing the name stops the next scene load from logging the pause gap.
+                // On pause, both durations are logged and the timers then restart on resume,
+                // which also times the current scene again under its name.
                 LogSceneTime();
                 LogApplicationTime();
                 _previousSceneName = string.Empty;
@@ -110,6 +110,7 @@ namespace ZenteNo.Core
             {
                 _applicationTimeStart = DateTime.Now;
                 _sceneTimeStart = DateTime.Now;
+                _previousSceneName = Application.loadedLevelName;
             }
         }
         

@@ -184,6 +184,11 @@ namespace ZenteNo.Core
         {
             yield return new WaitForSeconds(RatePopupDelay);
 
+            // Checked again after the wait, since a timer started in an earlier level may have
+            // shown it meanwhile.
+            if (_applicationData.RateShowed)
+                yield break;
+
             _applicationData.RateShowed = true;
             _analyticsManager.RatePopupShow();
             SinglePrefabInstance.GetPrefab("RatePopup");

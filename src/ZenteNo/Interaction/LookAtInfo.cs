@@ -35,8 +35,8 @@ namespace ZenteNo.Interaction
 		/// </summary>
 		private void Start()
 		{
-			// Screen size is read once, so the ray origin stays at the old centre if the
-			// resolution or orientation changes later.
+			// Update reads the screen size again each frame, so a change of resolution or
+			// orientation moves the ray origin with it.
 			_screenCenter = new Vector3
 			{
 				x = Screen.width/2f,
@@ -63,6 +63,8 @@ namespace ZenteNo.Interaction
 			}
 
 			// Casting ray from device's center point.
+			_screenCenter.x = Screen.width/2f;
+			_screenCenter.y = Screen.height/2f;
 			Ray ray = PlayerCamera.ScreenPointToRay(_screenCenter);
 
 			// Only the nearest collider within MaxDistance is reported; the window cares about

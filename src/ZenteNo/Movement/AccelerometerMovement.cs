@@ -118,9 +118,10 @@ namespace ZenteNo.Movement
 		private void MovementSmoother(float value)
 		{
 			_movementSmoother = value;
-			// Each tween step also moves the character, so during the ramp it can move twice in
-			// one frame together with Update.
-			CharacterControllerMove();
+			// While the pointer is held Update moves the character; the tween moves it only on
+			// the ramp-down after release.
+			if (!_isPinterDown)
+				CharacterControllerMove();
 		}
 		#endregion
 

@@ -34,7 +34,8 @@ namespace ZenteNo.UI
 
         void Start()
         {
-            Initialize();
+            if (!_initialized)
+                Initialize();
             TransformText();
         }
 
