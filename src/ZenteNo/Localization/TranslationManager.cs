@@ -11,7 +11,7 @@ namespace ZenteNo.Localization
 	{
 		#region Singleton
 
-		private static TranslationManager _languageManager;
+		private static TranslationManager _instance;
 		public event UnityAction LanguageChenged;
 
 		/// <summary>
@@ -64,14 +64,14 @@ namespace ZenteNo.Localization
 			get
 			{
 				Initialize();
-				return _languageManager;
+				return _instance;
 			}
 		}
 
 		public static void Initialize()
 		{
-			if(_languageManager == null)
-				_languageManager = new TranslationManager();
+			if(_instance == null)
+				_instance = new TranslationManager();
 		}
 
 		/// <summary>
@@ -105,19 +105,19 @@ namespace ZenteNo.Localization
 				return;
 			}
 
-			List<LanguageElement> saveList = GetTranslationsList(Language);
+			List<LanguageElement> languageList = GetTranslationsList(Language);
 
 			// With no default translations, the chosen language is used alone, and may be null if
 			// neither server nor cache had it.
 			if (defaultList == null || defaultList.Count == 0)
 			{
-				_translations = saveList;
+				_translations = languageList;
 				return;
 			}
 
 			// Default entries are overwritten in place by key, so the merged list contains default
 			// keys plus any extra keys of the chosen language.
-			_translations = OverrideTranslationsList(defaultList, saveList);
+			_translations = OverrideTranslationsList(defaultList, languageList);
 		}
 
 		/// <summary>
@@ -221,9 +221,8 @@ namespace ZenteNo.Localization
 
 			foreach (var element in overwritingList)
 			{
-				LanguageElement element1 = element;
 				// With duplicate keys only the first match in the default list is changed.
-				LanguageElement result = listToOverride.Find(t => t.TranslationKey == element1.TranslationKey);
+				LanguageElement result = listToOverride.Find(t => t.TranslationKey == element.TranslationKey);
 
 				if (result == null)
 				{

@@ -9,7 +9,7 @@ namespace ZenteNo.Localization
 	{
 		#region Singleton
 
-		private static TranslationParser _languageParser;
+		private static TranslationParser _instance;
 
 		private TranslationParser()
 		{
@@ -20,7 +20,7 @@ namespace ZenteNo.Localization
 		/// </summary>
 		public static TranslationParser Instance
 		{
-			get { return _languageParser ?? (_languageParser = new TranslationParser()); }
+			get { return _instance ?? (_instance = new TranslationParser()); }
 		}
 
 

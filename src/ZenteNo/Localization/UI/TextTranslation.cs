@@ -59,16 +59,16 @@ namespace ZenteNo.Localization.UI
 			_translationManager = TranslationManager.Instance;
 			// Subscribing keeps this component referenced by the manager until OnDestroy
 			// unsubscribes it.
-			_translationManager.LanguageChenged += GetTranslation;
+			_translationManager.LanguageChenged += ApplyTranslation;
 
-			GetTranslation();
+			ApplyTranslation();
 		}
 
 
 		/// <summary>
-		/// Gets translation.
+		/// Writes the translation into the text.
 		/// </summary>
-		private void GetTranslation()
+		private void ApplyTranslation()
 		{
 			// TranslationCompleted fires after each language change as well as on start.
 			_textComponent.text = _translationManager.GetTranslation(TranslationKey, _defaultText);
@@ -85,7 +85,7 @@ namespace ZenteNo.Localization.UI
 			if (_translationManager == null)
 				return;
 
-			_translationManager.LanguageChenged -= GetTranslation;
+			_translationManager.LanguageChenged -= ApplyTranslation;
 		}
 
 		#endregion
