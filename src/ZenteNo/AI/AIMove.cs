@@ -178,7 +178,7 @@ namespace ZenteNo.AI
         {
             // Displacement since the last moving sample, divided by the current frame's delta
             // time; above 0.2 counts as moving.
-            return (((this.GetComponent<Transform>().position - _lastPosition)).magnitude / Time.deltaTime) > 0.2; 
+            return ((this.GetComponent<Transform>().position - _lastPosition).magnitude / Time.deltaTime) > 0.2;
         }
 
         Vector3 _lastPosition = Vector3.zero;

@@ -24,7 +24,7 @@ namespace ZenteNo.AI
         public string DefaultStandAnimation;
         public EndPath EndOfPathOption;
 
-        int _direct;
+        int _direction;
         /// <summary>
         /// Inicjuje wykonywanie następujących komponentów.
         /// </summary>
@@ -32,7 +32,7 @@ namespace ZenteNo.AI
         {
             base.OnEnable();
 
-            _direct = 1;
+            _direction = 1;
             // Starts at -1 so the first advance lands on element 0.
             _lastDrawnWaypoint = -1;
 
@@ -142,12 +142,12 @@ namespace ZenteNo.AI
         {
             // Direction flips at either end before stepping: with 3 elements the order is 0, 1, 2,
             // 1, 0, 1.
-            if (_direct == 1 && _lastDrawnWaypoint == (InfoElements.Count - 1))
-                _direct = -1;
-            if (_direct == -1 && _lastDrawnWaypoint == 0)
-                _direct = 1;
+            if (_direction == 1 && _lastDrawnWaypoint == (InfoElements.Count - 1))
+                _direction = -1;
+            if (_direction == -1 && _lastDrawnWaypoint == 0)
+                _direction = 1;
 
-            _lastDrawnWaypoint += _direct;
+            _lastDrawnWaypoint += _direction;
         }
 
         /// <summary>

@@ -45,9 +45,9 @@ namespace ZenteNo.AI
             {
                 return;
             }
-            Vector3 sentenceAt = GetElementLookAt(_lastDrawnWaypoint);
+            Vector3 lookAtPosition = GetElementLookAt(_lastDrawnWaypoint);
 
-            Quaternion lookAtRotation = Quaternion.LookRotation(sentenceAt - GetComponent<Transform>().position);
+            Quaternion lookAtRotation = Quaternion.LookRotation(lookAtPosition - GetComponent<Transform>().position);
             // Slerp factor 5 * deltaTime eases the turn; at 0.02s per step each step closes about
             // 10% of the remaining angle.
             transform.rotation = Quaternion.Slerp(GetComponent<Transform>().rotation, lookAtRotation, 5f * Time.deltaTime);
@@ -67,14 +67,14 @@ namespace ZenteNo.AI
         {
             // Upper bound is exclusive, so 0..count-1. With count 0 this returns 0 and the lookups
             // below fail on an empty list.
-            int temp = UnityEngine.Random.Range(0, GetAllElementsCount());
-            if (temp == _lastDrawnWaypoint)
+            int drawnIndex = UnityEngine.Random.Range(0, GetAllElementsCount());
+            if (drawnIndex == _lastDrawnWaypoint)
             {
                 result = Vector3.zero;
                 return false;
             }
-            _lastDrawnWaypoint = temp;
-            result = GetElementPosition(temp);
+            _lastDrawnWaypoint = drawnIndex;
+            result = GetElementPosition(drawnIndex);
             SetSpeed();
             return true;
         }

@@ -1,12 +1,12 @@
 namespace ZenteNo.CameraRotator
 {
     /// <summary>
-    /// Interface to cameraRotatorManager
+    /// A contract for one camera rotation mode, which Initialize binds to its controller.
     /// </summary>
     public interface ICameraRotator
     {
         /// <summary>
-        /// A contract for one camera rotation mode, which Initialize binds to its controller.
+        /// Binds the mode to its controller.
         /// </summary>
         void Initialize(CameraRotatorController cameraController);
         void Update();

@@ -78,9 +78,9 @@ namespace ZenteNo.CameraRotator
 
         private bool IsJoystickMove()
         {
-            Vector2 result = _joystick.JoystickPosition;
+            Vector2 position = _joystick.JoystickPosition;
             // An exact zero on both axes means the stick is at rest, so no rotation is applied.
-            return !(result.x.Equals(0.0f) && _joystick.JoystickPosition.y.Equals(0.0f));
+            return !(position.x.Equals(0.0f) && position.y.Equals(0.0f));
         }
     }
 }

@@ -95,10 +95,9 @@ namespace ZenteNo.CameraRotator
             {
                 return;
             }
-            Vector3 result = GetPointerPosition();
-            Vector3 dir = _prevPoint - result;
-            RotateCamera(dir);
-            _prevPoint = result;
+            Vector3 pointerPosition = GetPointerPosition();
+            RotateCamera(_prevPoint - pointerPosition);
+            _prevPoint = pointerPosition;
         }
 
 
@@ -141,15 +140,15 @@ namespace ZenteNo.CameraRotator
             _pointerDown = false;
             // The fling distance is 5 times the last frame's movement. If there was no movement,
             // no fling starts.
-            Vector3 result = (_swipePrevPoint - GetPointerPosition()) * 5.0f;
-            if (result.Equals(Vector3.zero))
+            Vector3 flingDistance = (_swipePrevPoint - GetPointerPosition()) * 5.0f;
+            if (flingDistance.Equals(Vector3.zero))
             {
                 return;
             }
             // Reset so Swipe can turn the tween's absolute values into per-step deltas, starting
             // from zero.
             _swipePrevPoint = Vector3.zero;
-            LeanTween.value(_gameObject, Swipe, Vector3.zero, result, 1.0f).setEase(LeanTweenType.easeOutCubic);
+            LeanTween.value(_gameObject, Swipe, Vector3.zero, flingDistance, 1.0f).setEase(LeanTweenType.easeOutCubic);
         }
 
         /// <summary>
@@ -157,9 +156,9 @@ namespace ZenteNo.CameraRotator
         /// </summary>
         private void Swipe(Vector3 value)
         {
-            Vector3 result = value - _swipePrevPoint;
+            Vector3 delta = value - _swipePrevPoint;
             _swipePrevPoint = value;
-            RotateCamera(result);
+            RotateCamera(delta);
         }
     }
 }

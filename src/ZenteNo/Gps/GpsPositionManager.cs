@@ -173,14 +173,14 @@ namespace ZenteNo.Gps
         }
 
         /// <summary>
-        /// Haversine distance in metres; 0.017453292 converts degrees to radians.
+        /// Haversine distance in metres.
         /// </summary>
         public static float CalculateDistance(GpsPosition referencePosition, GpsPosition actualPosition)
         {
-            var dLat1InRad = 0.017453292f * referencePosition.Latitude;
-            var dLat2InRad = 0.017453292f * actualPosition.Latitude;
-            var dLongInRad1 = 0.017453292f * referencePosition.Longitude;
-            var dLongInRad2 = 0.017453292f * actualPosition.Longitude;
+            var dLat1InRad = Mathf.Deg2Rad * referencePosition.Latitude;
+            var dLat2InRad = Mathf.Deg2Rad * actualPosition.Latitude;
+            var dLongInRad1 = Mathf.Deg2Rad * referencePosition.Longitude;
+            var dLongInRad2 = Mathf.Deg2Rad * actualPosition.Longitude;
 
             var dLongitude = dLongInRad2 - dLongInRad1;
             var dLatitude = dLat2InRad - dLat1InRad;

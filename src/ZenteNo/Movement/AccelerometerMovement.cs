@@ -14,7 +14,7 @@ namespace ZenteNo.Movement
 		#region Private fields
 
 		private bool _initialize;
-		private bool _isPinterDown;
+		private bool _isPointerDown;
 		private float _movementSmoother;
 		private MovementController _movementController;
 		private CharacterController _characterController;
@@ -58,7 +58,7 @@ namespace ZenteNo.Movement
 		{
 			// Each frame only moves while the pointer is held; the release ramp-down moves through
 			// MovementSmoother instead.
-			if (_isPinterDown)
+			if (_isPointerDown)
 				CharacterControllerMove();
 		}
 		#endregion
@@ -120,7 +120,7 @@ namespace ZenteNo.Movement
 			_movementSmoother = value;
 			// While the pointer is held Update moves the character; the tween moves it only on
 			// the ramp-down after release.
-			if (!_isPinterDown)
+			if (!_isPointerDown)
 				CharacterControllerMove();
 		}
 		#endregion
@@ -132,7 +132,7 @@ namespace ZenteNo.Movement
 		/// </summary>
 		private void OnPointerDown()
 		{
-			_isPinterDown = true;
+			_isPointerDown = true;
 
 			LeanTween.cancel(_gameObject);
 			// The ramp starts from the current smoother value, so pressing again mid-release
@@ -146,9 +146,8 @@ namespace ZenteNo.Movement
 		/// </summary>
 		private void OnPointerUp()
 		{
-			_isPinterDown = false;
+			_isPointerDown = false;
 
-			LeanTween.cancel(_gameObject);
 			LeanTween.cancel(_gameObject);
 			// Decays to 0 over 0.5 seconds, so the player keeps gliding briefly after release.
 			LeanTween.value(_gameObject, MovementSmoother, _movementSmoother, 0, 0.5f)

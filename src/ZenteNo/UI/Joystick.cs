@@ -78,20 +78,14 @@ namespace ZenteNo.UI
         /// </summary>
         private void MoveJoystick()
         {
-            Vector2 vector2;
-
-            vector2 = new Vector2();
-
-            Vector2 movePosition = vector2;
+            Vector2 movePosition = new Vector2();
 
             // JoystickPosition is in the range -1 to 1, so the knob moves at most _maxJoystickMove
             // from the anchor.
             movePosition.x = JoystickPosition.x * _maxJoystickMove.x;
             movePosition.y = JoystickPosition.y * _maxJoystickMove.y;
 
-            vector2 = movePosition;
-
-            JoystickRectTransform.anchoredPosition = vector2;
+            JoystickRectTransform.anchoredPosition = movePosition;
         }
 
         /// <summary>
