@@ -275,7 +275,7 @@ namespace SceneImporter
         {
             var pathToLoad = "file://" + Application.persistentDataPath + "/SCENA/scenes/" + sceneBundleName;
 
-            using (var www = WWW.LoadFromCacheOrDownload("" + pathToLoad, 12))
+            using (var www = WWW.LoadFromCacheOrDownload(pathToLoad, 12))
             {
                 yield return www;
 

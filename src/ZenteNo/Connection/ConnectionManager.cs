@@ -24,7 +24,7 @@ namespace ZenteNo.Connection
     private ConnectionManager()
     {
       // A missing or unreadable cache file leaves an empty queue.
-      if (!LoadChachedData())
+      if (!LoadCachedData())
         _sendDataElement = new SendDataElement();
     }
 
@@ -33,7 +33,7 @@ namespace ZenteNo.Connection
       get { return _instance ?? (_instance = new ConnectionManager()); }
     }
 
-    private bool LoadChachedData()
+    private bool LoadCachedData()
     {
       var path = Application.persistentDataPath + FilePath;
       if (!File.Exists(path))
@@ -136,8 +136,7 @@ namespace ZenteNo.Connection
 
       var content = GetSource(source);
       // A failed fetch returns an empty string, so this reports false.
-      var result = content.Contains(check);
-      return result;
+      return content.Contains(check);
     }
 
     public static string GetSource(string uri, int loadChars = 0)

@@ -28,11 +28,11 @@ namespace ZenteNo.Core
             {
                 // Creates the manager on demand, except during shutdown, so that teardown does not
                 // bring back a new instance.
-                if ((_instance == null) && !_applicationIsQuitting)
+                if (_instance == null && !_applicationIsQuitting)
                 {
                     ApplicationManager.Initialize();
                 }
-                return (_instance);
+                return _instance;
             }
         }
         
@@ -73,9 +73,9 @@ namespace ZenteNo.Core
         {
             Analytics.CustomEvent("Application timing", new Dictionary<string, object>
             {
-                { "Timing", (GetTiming(_sceneTimeStart)) },
-                { "Previous scene name", (_previousSceneName) },
-                { "Version", (ApplicationManager.Instance.Version) }
+                { "Timing", GetTiming(_sceneTimeStart) },
+                { "Previous scene name", _previousSceneName },
+                { "Version", ApplicationManager.Instance.Version }
             });
         }
 
@@ -83,16 +83,16 @@ namespace ZenteNo.Core
         {
             Analytics.CustomEvent("Application timing", new Dictionary<string, object>
             {
-                { "Timing", (GetTiming(_applicationTimeStart)) },
-                { "Previous scene name", ("ZenteNo") },
-                { "Version", (ApplicationManager.Instance.Version) }
+                { "Timing", GetTiming(_applicationTimeStart) },
+                { "Previous scene name", "ZenteNo" },
+                { "Version", ApplicationManager.Instance.Version }
             });
         }
 
         private string GetTiming(DateTime time)
         {
             // Elapsed milliseconds sent as a string, for example "1500" after 1.5 seconds.
-            return (((DateTime.Now).Subtract(time)).TotalMilliseconds.ToString());
+            return DateTime.Now.Subtract(time).TotalMilliseconds.ToString();
         }
         
         private void OnApplicationPause(bool pauseStatus)
@@ -146,8 +146,8 @@ namespace ZenteNo.Core
         {
             Analytics.CustomEvent("Application rating", new Dictionary<string, object>
             {
-                { "Scene quality", (rateSubmit.SceneQuality.ToString()) },
-                { "Interface usability", (rateSubmit.InterfaceUsability.ToString()) }
+                { "Scene quality", rateSubmit.SceneQuality.ToString() },
+                { "Interface usability", rateSubmit.InterfaceUsability.ToString() }
             });
         }
 

@@ -99,10 +99,10 @@ namespace ZenteNo.Core
                 return;
 
             // Awake on the new object assigns _instance, so Instance is usable once this returns.
-            var _object = Instantiate(Resources.Load("ApplicationManager"));
+            var managerObject = Instantiate(Resources.Load("ApplicationManager"));
 
-            if (_object != null)
-                _object.name = "ApplicationManager";
+            if (managerObject != null)
+                managerObject.name = "ApplicationManager";
         }
 
         void InitializeManager()

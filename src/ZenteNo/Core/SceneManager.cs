@@ -139,13 +139,13 @@ namespace ZenteNo.Core
         /// Offsets the scene point by metric distances along each axis; north goes to -x and east
         /// to +z, as in GpsPositionManager.
         /// </summary>
-        Vector3 CalculateNewPosition(GpsPosition actualPositon, Vector3 scenePointPosition)
+        Vector3 CalculateNewPosition(GpsPosition actualPosition, Vector3 scenePointPosition)
         {
             return new Vector3
             {
-                x = scenePointPosition.x - CalculateHorizontalDistance(actualPositon, Position),
+                x = scenePointPosition.x - CalculateHorizontalDistance(actualPosition, Position),
                 y = scenePointPosition.y,
-                z = scenePointPosition.z + CalculateVerticalDistance(actualPositon, Position)
+                z = scenePointPosition.z + CalculateVerticalDistance(actualPosition, Position)
             };
         }
 
@@ -285,9 +285,9 @@ namespace ZenteNo.Core
         {
             // e.g. 1080x1920 at 441 dpi gives about 5.0 inches, so a phone, and the prefab name
             // gets no suffix.
-            var screenFormat = Mathf.Sqrt(Screen.width * Screen.width + Screen.height * Screen.height) / Screen.dpi;
+            var diagonalInches = Mathf.Sqrt(Screen.width * Screen.width + Screen.height * Screen.height) / Screen.dpi;
 
-            if (screenFormat < 7.5f || Screen.dpi == 0)
+            if (diagonalInches < 7.5f || Screen.dpi == 0)
                 return string.Empty;
 
             return "Full";
@@ -295,8 +295,8 @@ namespace ZenteNo.Core
 
         public static float GetMinimapFormatScale()
         {
-            var screenFormat = Mathf.Sqrt(Screen.width * Screen.width + Screen.height * Screen.height) / Screen.dpi;
-            if (screenFormat < 7.5f || Screen.dpi == 0)
+            var diagonalInches = Mathf.Sqrt(Screen.width * Screen.width + Screen.height * Screen.height) / Screen.dpi;
+            if (diagonalInches < 7.5f || Screen.dpi == 0)
                 return 1.225877f; //Phone
             return 0.9323456f; //Tablet
         }

@@ -9,7 +9,7 @@ namespace ZenteNo.Helpers
 	public static class ListHelper
 	{
 		/// <summary>
-		/// Method checks whether list is not empty.
+		/// Method checks whether list is null or empty.
 		/// </summary>
 		/// <param name="enumerable">
 		/// List that we want to check.

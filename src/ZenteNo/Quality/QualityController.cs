@@ -107,8 +107,7 @@ namespace ZenteNo.Quality
 
         private void DestroyAutoQuality()
         {
-            var qualityFps = QualityFPS.Instance;
-            qualityFps.Destroy();
+            QualityFPS.Instance.Destroy();
         }
     }
 }

@@ -64,8 +64,7 @@ namespace ZenteNo.Quality
             Frames = 0;
             waitTime = 10;
 
-            var qualityChange = QualityController.Instance;
-            qualityChange.ChangeQuality(FPS);
+            QualityController.Instance.ChangeQuality(FPS);
         }
     }
 }

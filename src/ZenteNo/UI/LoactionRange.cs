@@ -41,9 +41,7 @@ namespace ZenteNo.UI
             // not update InLocation.
             _positionChecked = true;
 
-            bool isInRange = GpsPositionManager.IsInRange(Position, userPosition, Range);
-
-            GpsPositionManager.InLocation = isInRange;
+            GpsPositionManager.InLocation = GpsPositionManager.IsInRange(Position, userPosition, Range);
         }
 
         /// <summary>

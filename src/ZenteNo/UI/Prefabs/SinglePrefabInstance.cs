@@ -42,7 +42,7 @@ namespace ZenteNo.UI.Prefabs
             // ArgumentException.
             try
             {
-                newPrefab = (GameObject)(Instantiate(Resources.Load(prefabName)));
+                newPrefab = (GameObject)Instantiate(Resources.Load(prefabName));
             }
             catch (System.ArgumentException)
             {
